@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Reflection;
 using Xunit;
 
@@ -19,5 +21,30 @@ static class Private
     public static object Call(object target, string method, params object[] args)
     {
         return target.GetType().GetMethod(method, Flags).Invoke(target, args);
+    }
+}
+
+/// <summary>
+/// Gives each test a folder of its own for the files it makes.
+/// </summary>
+public abstract class FolderTest : IDisposable
+{
+    protected readonly string folder = Path.Combine(Path.GetTempPath(), "wt-" + Guid.NewGuid().ToString("N"));
+
+    protected FolderTest()
+    {
+        Directory.CreateDirectory(folder);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    protected string Write(string name, byte[] bytes)
+    {
+        string path = Path.Combine(folder, name);
+        File.WriteAllBytes(path, bytes);
+        return path;
     }
 }
