@@ -1159,8 +1159,7 @@ namespace PelriDor
 			};
 
 			Content content = new Content();
-			string[] parsedFile = fileName.Split('\\');
-			content.fileName = parsedFile[parsedFile.Length - 1];
+			content.fileName = Path.GetFileName(fileName);
 			content.data = data;
 			content.index = package.Add(content);
 

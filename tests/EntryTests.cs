@@ -10,6 +10,22 @@ public class EntryTests : FolderTest
     static readonly byte[] Picture = Enumerable.Range(0, 64000).Select(i => (byte)(i / 320)).ToArray();
 
     [Fact]
+    public void ImportNamesTheEntryByItsFileName()
+    {
+        using (WT wt = new WT())
+        {
+            Assert.True((bool)Private.Call(wt, "Import", Write("RAW.IMG", Picture)));
+
+            Content entry = Private.Get<Package>(wt, "package").Get(0);
+            Assert.Equal("RAW.IMG", entry.fileName);
+            Assert.Equal(Picture, entry.data);
+            ListViewItem item = Private.Get<ListView>(wt, "packageLV").Items[0];
+            Assert.Equal("RAW.IMG", item.SubItems[1].Text);
+            Assert.Equal("IMG", item.SubItems[3].Text);
+        }
+    }
+
+    [Fact]
     public void ExportWritesTheEntrysBytesIntoTheFolder()
     {
         using (WT wt = new WT())
