@@ -1857,8 +1857,8 @@ namespace PelriDor
 				Compression compression = new Compression();
 				byte[] decompressed = compression.Decompress(content);
 
-				if(decompressed != null)
-					ShowPicture(content, decompressed);
+				// An entry stored uncompressed is drawn from its own data.
+				ShowPicture(content, decompressed ?? content.data);
 			}
 		}
 	}
