@@ -83,8 +83,7 @@ namespace PelriDor
                 content.fileName = names[i];
                 content.data = new byte[offsets[i + 1] - offsets[i]];
                 Buffer.BlockCopy(archive, (int)offsets[i], content.data, 0, content.data.Length);
-                content.index = i;
-                entries.Add(content);
+                Add(content);
             }
             return true;
         }
