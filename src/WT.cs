@@ -713,7 +713,7 @@ namespace PelriDor
 						packageLV.SelectedItems[i].SubItems[1].Text +
 						" already  exists.\n"+
 						"Do you want to replace it?",
-						Form.ActiveForm.Text,
+						Text,
 						MessageBoxButtons.YesNoCancel,
 						MessageBoxIcon.Warning
 					);
@@ -1039,6 +1039,7 @@ namespace PelriDor
 				}
 
 				package.Set(index, content);
+				changed = true;
 				packageLV.SelectedItems[i].SubItems[2].Text =
 					string.Format("{0:### ### ### ###}", content.data.Length);
 			}

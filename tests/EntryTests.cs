@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PelriDor;
 using Xunit;
@@ -56,6 +57,7 @@ public class EntryTests : FolderTest
             ComboBox method = Private.Get<ComboBox>(wt, "compressionMethodCBV");
             Assert.Equal("None", method.Text);
 
+            typeof(WT).GetField("changed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wt, false);
             method.SelectedItem = "2";
             Private.Call(wt, "compressionMethodCBV_SelectionChangeCommitted", method, EventArgs.Empty);
 
@@ -68,6 +70,7 @@ public class EntryTests : FolderTest
             Assert.Equal("2", method.Text);
             Assert.Equal(size, Private.Get<Label>(wt, "compressionCompressedSizeLV").Text);
             Assert.Equal("64 000", Private.Get<Label>(wt, "compressionOriginalSizeLV").Text.Trim());
+            Assert.True(Private.Get<bool>(wt, "changed"));
         }
     }
 }
