@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PelriDor;
 using Xunit;
@@ -57,7 +56,7 @@ public class EntryTests : FolderTest
             ComboBox method = Private.Get<ComboBox>(wt, "compressionMethodCBV");
             Assert.Equal("None", method.Text);
 
-            typeof(WT).GetField("changed", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wt, false);
+            Private.Set(wt, "changed", false);
             method.SelectedItem = "2";
             Private.Call(wt, "compressionMethodCBV_SelectionChangeCommitted", method, EventArgs.Empty);
 

@@ -18,6 +18,11 @@ static class Private
         return (T)target.GetType().GetField(field, Flags).GetValue(target);
     }
 
+    public static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, Flags).SetValue(target, value);
+    }
+
     public static object Call(object target, string method, params object[] args)
     {
         return target.GetType().GetMethod(method, Flags).Invoke(target, args);
