@@ -117,7 +117,8 @@ namespace PelriDor
             // The header is read without the length checks that Detect performs, so callers should
             // pass data that Detect has accepted.
             Header Temp = GetHeader(c.data);
-            if (Temp.paletteSize == 0)
+            // A palette that runs past the end of the data cannot be read either.
+            if (Temp.paletteSize == 0 || 10 + Temp.paletteSize > c.data.Length)
             {
                 // No Palette Data
                 return null;
@@ -250,8 +251,9 @@ namespace PelriDor
             bool HalfByte = false;
             // This is room for the unpacked cells, two bytes per cell. Every 3 packed bytes hold
             // two 12 bit cells. For example, 31 payload bytes give (30*2/3)*2 = 40 bytes, which is
-            // 20 cells.
-            byte[] CData = new byte[(c.data.Length - (Count + 1)) * 2 / 3 * 2];
+            // 20 cells. A palette that runs past the file leaves no room, and the stream is
+            // refused.
+            byte[] CData = new byte[Math.Max(0, (c.data.Length - (Count + 1)) * 2 / 3 * 2)];
 
             // Check for corrupt data
             if (c.data[c.data.Length - 1] != 0)
@@ -438,7 +440,7 @@ namespace PelriDor
             int halfBit = 1;
             // This is room for the unpacked cells, two bytes per cell, at 3.5 packed bytes for
             // every two 14 bit cells.
-            byte[] CData = new byte[(int)(((c.data.Length - (Count + 1)) * 2) / 3.5) * 2];
+            byte[] CData = new byte[Math.Max(0, (int)(((c.data.Length - (Count + 1)) * 2) / 3.5) * 2)];
 
             // Check for corrupt data
             if (c.data[c.data.Length - 1] != 0)
@@ -619,8 +621,8 @@ namespace PelriDor
             int Count = 10 + Temp.paletteSize;
             int CountData = 0;
 
-            // Equality is required, because a token that overshoots the end moves Count past the
-            // file length and is caught just below.
+            // Each token checks that its bytes lie within the file, so Count stops exactly at the
+            // file length.
             while (Count != c.data.Length)
             {
                 // Too many bytes were read.
@@ -633,7 +635,7 @@ namespace PelriDor
                 if (c.data[Count] == 0x00)
                 {
                     // Decode long runs
-                    if (Count + 3 > c.data.Length)
+                    if (Count + 3 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -657,7 +659,7 @@ namespace PelriDor
                 else if ((c.data[Count] & 0x80) == 0x00)
                 {
                     // Copy bytes
-                    if (Count + (c.data[Count]) > c.data.Length)
+                    if (Count + (c.data[Count]) >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -680,7 +682,7 @@ namespace PelriDor
                 else
                 {
                     // Repeat bytes
-                    if (Count + 1 > c.data.Length)
+                    if (Count + 1 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -729,7 +731,7 @@ namespace PelriDor
             int CountData = 0;
 
             // Loop till end of compression (0x80 byte in stream).
-            while (c.data[Count] != 0x80)
+            while (Count >= c.data.Length || c.data[Count] != 0x80)
             {
                 // Too many bytes read
                 if (Count >= c.data.Length)
@@ -743,7 +745,7 @@ namespace PelriDor
                 {
                     // Copy decompressed bytes from earlier in file
 
-                    if (Count + 4 > c.data.Length)
+                    if (Count + 4 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -779,7 +781,7 @@ namespace PelriDor
                 {
                     // Repeated bytes
 
-                    if (Count + 3 > c.data.Length)
+                    if (Count + 3 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -807,7 +809,7 @@ namespace PelriDor
                 {
                     // Copy n+3 decompressed bytes from earlier in file
 
-                    if (Count + 2 > c.data.Length)
+                    if (Count + 2 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -837,7 +839,7 @@ namespace PelriDor
                 {
                     // Copy decompressed bytes from earlier in file
 
-                    if (Count + 1 > c.data.Length)
+                    if (Count + 1 >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
@@ -872,7 +874,7 @@ namespace PelriDor
                 {
                     // Copy decompressed bytes from earlier in file
 
-                    if (Count + (c.data[Count] & 0x3F) > c.data.Length)
+                    if (Count + (c.data[Count] & 0x3F) >= c.data.Length)
                     {
                         // Corrupt compression, log error.
                         return null;
