@@ -921,9 +921,13 @@ namespace PelriDor
             {
                 paletteSize = palette.Length;
             }
+            // The size field is 16 bits wide, so an input plus palette larger than 65535 bytes
+            // cannot be described and is refused.
+            if (data.Length + 10 + paletteSize > 0xFFFF)
+            {
+                return null;
+            }
             Header Temp;
-            // The size field is cast to 16 bits, so an input plus palette larger than 65535 bytes
-            // wraps the recorded size.
             Temp.compressedSize = (ushort)(data.Length + 10 + paletteSize);
             Temp.compressionMethod = 0;
             Temp.originalSize = (ushort)(data.Length);
@@ -1101,6 +1105,11 @@ namespace PelriDor
             if (palette != null)
             {
                 paletteSize = palette.Length;
+            }
+            if (compCount + 10 + paletteSize > 0xFFFF)
+            {
+                // The 16 bit size field cannot describe the output, return null.
+                return null;
             }
             Header Temp;
             Temp.compressedSize = (ushort)(compCount + 10 + paletteSize);
@@ -1318,6 +1327,11 @@ namespace PelriDor
             {
                 paletteSize = palette.Length;
             }
+            if (compCount + 10 + paletteSize > 0xFFFF)
+            {
+                // The 16 bit size field cannot describe the output, return null.
+                return null;
+            }
             Header Temp;
             Temp.compressedSize = (ushort)(compCount + 10 + paletteSize);
             Temp.compressionMethod = 2;
@@ -1422,6 +1436,11 @@ namespace PelriDor
             if (palette != null)
             {
                 paletteSize = palette.Length;
+            }
+            if (compCount + 10 + paletteSize > 0xFFFF)
+            {
+                // The 16 bit size field cannot describe the output, return null.
+                return null;
             }
             Header Temp;
             Temp.compressedSize = (ushort)(compCount + 10 + paletteSize);
@@ -1673,6 +1692,11 @@ namespace PelriDor
             if (palette != null)
             {
                 paletteSize = palette.Length;
+            }
+            if (compCount + 8 + paletteSize > 0xFFFF)
+            {
+                // The 16 bit size field cannot describe the output, return null.
+                return null;
             }
             Header Temp;
             // The size is recorded as the payload length plus 8 rather than 10, the two-byte
