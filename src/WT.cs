@@ -630,6 +630,7 @@ namespace PelriDor
 
 			if(!package.Open(packageOFD.FileName)){
 				package.New();
+				openedFile = "";
 				changed = false;
 				infoSB.Text = "Failed to load package";
 				return;
