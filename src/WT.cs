@@ -817,7 +817,7 @@ namespace PelriDor
 								break;
 							j++;
 						}
-						while(oldFilenameByteIndex != oldFilenameByte.Length){
+						while(oldFilenameByteIndex < oldFilenameByte.Length){
 							if(j + 1 != filepatternByte.Length)
 								if(
 									oldFilenameByte[oldFilenameByteIndex] ==
@@ -830,6 +830,9 @@ namespace PelriDor
 							oldFilenameByteIndex++;
 						}
 					}else if(filepatternByte[j] == '?'){
+						// Past the end of the old name '?' has nothing to copy.
+						if(oldFilenameByteIndex >= oldFilenameByte.Length)
+							continue;
 						newFilenameByte[newFilenameByteIndex] =
 							oldFilenameByte[oldFilenameByteIndex];
 						newFilenameByteIndex++;
