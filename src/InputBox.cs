@@ -106,10 +106,12 @@ namespace PelriDor
             // Selecting the default text lets typing replace it outright.
             ib.IBTB.SelectAll();
             DialogResult dr = ib.ShowDialog();
+            string output = ib.IBTB.Text;
+            ib.Dispose();
 
             // Enter triggers OK and Escape triggers Cancel through AcceptButton and CancelButton.
             if (dr == DialogResult.OK)
-                return ib.IBTB.Text;
+                return output;
             else
                 return "";
         }
