@@ -636,7 +636,7 @@ namespace PelriDor
 				return;
 			}
 
-			Content content = new Content();
+			Content content;
 
 			int index = 0;
 			// Package.Get returns an index of -1 after the last entry, which ends the loop.
@@ -1008,8 +1008,7 @@ namespace PelriDor
 
 			for(int i = 0; i != packageLV.SelectedItems.Count; i++){
 				int index = Convert.ToInt32(packageLV.SelectedItems[i].Text);
-				Content content = new Content();
-				content = package.Get(index);
+				Content content = package.Get(index);
 				Compression compression = new Compression();
 
 				byte[] palette = null;
@@ -1176,8 +1175,7 @@ namespace PelriDor
 		}
 
 		private bool Export(int index, string path){
-			Content content = new Content();
-			content = package.Get(index);
+			Content content = package.Get(index);
 
 			FileStream file;
 			try{
@@ -1248,8 +1246,7 @@ namespace PelriDor
 			string type = "_unset";
 			for(int i = 0; i != packageLV.SelectedItems.Count; i++){
 				int index = Convert.ToInt32(packageLV.SelectedItems[i].Text);
-				Content content = new Content();
-				content = package.Get(index);
+				Content content = package.Get(index);
 				string groupType = DetectFileType(content);
 				if(
 					type != "_unset" &&
@@ -1284,8 +1281,7 @@ namespace PelriDor
 					int index =
 						Convert.ToInt32(packageLV.SelectedItems[0].Text);
 
-					Content content = new Content();
-					content = package.Get(index);
+					Content content = package.Get(index);
 
 					Compression compression = new Compression();
 					byte[] decompressed = compression.Decompress(content);
@@ -1371,8 +1367,7 @@ namespace PelriDor
 					int index =
 						Convert.ToInt32(packageLV.SelectedItems[0].Text);
 
-					Content content = new Content();
-					content = package.Get(index);
+					Content content = package.Get(index);
 
 					compressionOriginalSizeLV.Text =
 						packageLV.SelectedItems[0].SubItems[2].Text;
@@ -1776,8 +1771,7 @@ namespace PelriDor
 						paletteCBV.SelectedItem.ToString())
 					index++;
 				if(index != packageLV.Items.Count){
-					Content content = new Content();
-					content = package.Get(
+					Content content = package.Get(
 						Convert.ToInt32(packageLV.Items[index].Text)
 					);
 					// A separate palette file is shown in the list only when it is exactly 768
@@ -1856,8 +1850,7 @@ namespace PelriDor
 		){
 			if(packageLV.SelectedItems.Count == 1){
 				int index = Convert.ToInt32(packageLV.SelectedItems[0].Text);
-				Content content = new Content();
-				content = package.Get(index);
+				Content content = package.Get(index);
 
 				Compression compression = new Compression();
 				byte[] decompressed = compression.Decompress(content);
