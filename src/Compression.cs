@@ -1033,7 +1033,7 @@ namespace PelriDor
             pList.AddLast(end);
 
             // This is about 1.5 bytes per cell plus slack for a half byte and the trailing zero.
-            byte[] compData = new byte[(int)(pList.Count * 12 / 8) + 3];
+            byte[] compData = new byte[pList.Count * 12 / 8 + 3];
             bool halfByte = false;
             int compCount = 0;
             for (LinkedListNode<CPixelList> start = pList.First;
@@ -1082,7 +1082,7 @@ namespace PelriDor
                     }
                     else
                     {
-                        compData[compCount] = (byte)(start.Value.color);
+                        compData[compCount] = start.Value.color;
                     }
                     compCount++;
                     halfByte = false;
@@ -1098,7 +1098,7 @@ namespace PelriDor
                 return null;
             }
             // The stream ends with a zero byte, which Decompress1 requires as the final byte.
-            compData[compCount] = (byte)(0x00);
+            compData[compCount] = 0x00;
             compCount++;
 
             int paletteSize = 0;
@@ -1272,7 +1272,7 @@ namespace PelriDor
             end.offset = 0x3EFF;
             pList.AddLast(end);
 
-            byte[] compData = new byte[(int)(pList.Count * 14 / 8) + 3];
+            byte[] compData = new byte[pList.Count * 14 / 8 + 3];
             int halfByte = 1;
             int compCount = 0;
             for (LinkedListNode<CPixelList> start = pList.First;
@@ -1319,7 +1319,7 @@ namespace PelriDor
             {
                 return null;
             }
-            compData[compCount] = (byte)(0x00);
+            compData[compCount] = 0x00;
             compCount++;
 
             int paletteSize = 0;

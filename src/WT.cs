@@ -1157,7 +1157,7 @@ namespace PelriDor
 			byte[] data = new byte[file.Length];
 
 			// A short read fails the import rather than storing a partly filled buffer.
-			if((int)file.Read(data, 0, (int)file.Length) != (int)file.Length){
+			if(file.Read(data, 0, (int)file.Length) != (int)file.Length){
 				file.Close();
 				return false;
 			};
