@@ -1124,8 +1124,7 @@ namespace PelriDor
 			if(dResult == DialogResult.Cancel)
 				return false;
 
-			bool result = VerifySavePackage();
-			return result;
+			return VerifySavePackage();
 		}
 
 		private bool VerifySavePackage(){
@@ -1399,11 +1398,8 @@ namespace PelriDor
 		}
 
 		private string DetectFileType(Content c){
-			string result;
 			Compression compression = new Compression();
-			result = compression.Detect(c);
-
-			return result;
+			return compression.Detect(c);
 		}
 
 		private void ShowPicture(Content c, byte[] data){
